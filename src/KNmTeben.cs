@@ -340,7 +340,12 @@ namespace KNmTebenBD
             g_valueA = valueA;
             g_valueB = valueB;
             // Each call replaces the channel with a new one, which starts a new session that still
-            // needs ProgramLogin.
+            // needs ProgramLogin. The old channel is aborted so that its session and connection are
+            // released.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             ServiceWrapper<IKNmTebenWCF> serviceWrapper = new ServiceWrapper<IKNmTebenWCF>(valueA, valueB);
             com = serviceWrapper.Channel;            
         }
