@@ -346,8 +346,7 @@ namespace KNmTebenBD
             {
                 ((IClientChannel)com).Abort();
             }
-            ServiceWrapper<IKNmTebenWCF> serviceWrapper = new ServiceWrapper<IKNmTebenWCF>(valueA, valueB);
-            com = serviceWrapper.Channel;            
+            com = new ServiceWrapper<IKNmTebenWCF>(valueA, valueB).Channel;
         }
 
         //********************************************
@@ -520,8 +519,7 @@ namespace KNmTebenBD
             {
                 object[] param1 = (Object[])pDataIN;
 
-                int result = com.GenerarRMT(param1);
-                return result;
+                return com.GenerarRMT(param1);
             }
             catch (FaultException ex)
             {
