@@ -71,7 +71,7 @@ namespace KNmTebenBD
                 obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result comes back to COM as DBNull rather than an empty variant.
                 if (obj == null)
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 else
                     return obj;
             }
@@ -88,7 +88,7 @@ namespace KNmTebenBD
                 object obj;
                 obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 else
                     return obj;
             }
@@ -99,7 +99,7 @@ namespace KNmTebenBD
                 object obj;
                 obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
-                    return System.DBNull.Value;
+                    return DBNull.Value;
                 else
                     return obj;
             }
@@ -124,7 +124,7 @@ namespace KNmTebenBD
             object[] parms;
             // Any non-array value, for example a single string, is sent as a one-element array
             // because the contract takes object[].
-            if ((Params is object[]) && !(Params is System.DBNull))
+            if ((Params is object[]) && !(Params is DBNull))
                 parms = (object[])Params;
             else
             {
@@ -177,7 +177,7 @@ namespace KNmTebenBD
             Object[] parms;
             // The cast sits outside the try, so an InvalidCastException from a non-array Data
             // reaches the caller as-is and is not wrapped in a COMException.
-            if (!(Data is System.DBNull))
+            if (!(Data is DBNull))
                 parms = (Object[])Data;
             else
             {
@@ -393,7 +393,7 @@ namespace KNmTebenBD
             Object[] param1;
             // A DBNull input is sent as { "" }. Any other non-array input throws
             // InvalidCastException before the try.
-            if (pDataIN is System.DBNull)
+            if (pDataIN is DBNull)
             {
                 param1 = new object[1];
                 param1[0] = "";
@@ -652,7 +652,7 @@ namespace KNmTebenBD
             if (com != null)
             {
                 // Close on a faulted WCF channel throws, so a faulted channel is aborted instead.
-                if (((IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
                     ((IClientChannel)com).Abort();
                 }
