@@ -39,7 +39,7 @@ public class Server : IDisposable
 public class KNmTebenTests : IClassFixture<Server>, IDisposable
 {
     const string Inactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-    readonly Server server;
+    Server server, own;
     readonly List<KNmTeben> clients = new List<KNmTeben>();
 
     public KNmTebenTests(Server server)
@@ -51,6 +51,14 @@ public class KNmTebenTests : IClassFixture<Server>, IDisposable
     public void Dispose()
     {
         clients.ForEach(client => client.Dispose());
+        own?.Dispose();
+    }
+
+    // Mono's listener can miss a connection that comes as it arms its next accept, which often
+    // follows a restart; so a test that restarts has a server of its own.
+    void OwnServer()
+    {
+        own = server = new Server();
     }
 
     KNmTeben Connect()
@@ -230,6 +238,7 @@ public class KNmTebenTests : IClassFixture<Server>, IDisposable
     [Fact]
     public void AfterARestartReconnectingCallsReplayTheLoginAndSucceed()
     {
+        OwnServer();
         KNmTeben records = LoggedIn(), updates = LoggedIn(), sql = LoggedIn();
         server.Restart();
         int count;
@@ -243,6 +252,7 @@ public class KNmTebenTests : IClassFixture<Server>, IDisposable
     [Fact]
     public void AfterARestartCallsThatDoNotReconnectReportTheLostSession()
     {
+        OwnServer();
         KNmTeben generic = LoggedIn(), execute = LoggedIn(), request = LoggedIn();
         server.Restart();
         object data, owner = "", parms = "";
@@ -259,6 +269,7 @@ public class KNmTebenTests : IClassFixture<Server>, IDisposable
     [Fact]
     public void AFailedReplayedLoginIsReportedWithTheServersError()
     {
+        OwnServer();
         var teben = LoggedIn("");
         server.Restart();
         int recs;
